@@ -122,7 +122,7 @@ namespace DBSwitch_2
                 {
                 }
             }
-            Process.Start(@"Robocopy.exe", " \\\\" + str2 + Environment.CurrentDirectory.ToString() + "\\LogsServer\\ *.log");
+            Process.Start(@"Robocopy.exe", " \\\\" + str2 + @"\C$\Temp " + Environment.CurrentDirectory.ToString() + "\\LogsServer\\ *.log");
         }
 
         public void CopyActions()

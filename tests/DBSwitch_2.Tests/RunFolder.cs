@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
 
 namespace DBSwitch_2.Tests
 {
@@ -37,6 +40,25 @@ namespace DBSwitch_2.Tests
         public string Log(string name)
         {
             return File.ReadAllText(Path.Combine(Dir, "Logs", name));
+        }
+
+        /// <summary>The stand-in tools' calls, once standin-calls.log holds count of them (the
+        /// program does not always wait for its tools).</summary>
+        public string[] Calls(int count)
+        {
+            string log = Path.Combine(Dir, "standin-calls.log");
+            for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < count); i++)
+                Thread.Sleep(100);
+            return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+        }
+
+        /// <summary>Asserts one call a fragment, in order, each call holding its fragment.</summary>
+        public void AssertCalls(params string[] fragments)
+        {
+            string[] calls = Calls(fragments.Length);
+            Assert.Equal(fragments.Length, calls.Length);
+            for (int i = 0; i < fragments.Length; i++)
+                Assert.Contains(fragments[i], calls[i]);
         }
 
         public void Dispose()
