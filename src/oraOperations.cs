@@ -218,7 +218,7 @@ namespace DBSwitch_2
 
                             if (a == 3)
                             {
-                                for (int y = 0; y == NonEmpty.Count; y++)
+                                for (int y = 0; y < NonEmpty.Count; y++)
                                 {
                                     // Richte Adresse
                                     System.Net.Mail.MailAddress from = new System.Net.Mail.MailAddress("admin@mail.example");
@@ -302,20 +302,20 @@ namespace DBSwitch_2
                     cmdsql3.ExecuteOracleScalar();
                     cmdsql4.ExecuteOracleScalar();
 
-                    if ((cmdsql2.ExecuteOracleScalar().ToString() != "0") & (cmdsql2.ExecuteOracleScalar().ToString() == null))
+                    if (cmdsql2.ExecuteOracleScalar().ToString() != "0")
                     {
                         CheckTAOK = true;
                     }
-                    // A non-null result means at least one row matched the condition.
-                    if (cmdsql3.ExecuteOracleScalar() != null)
+                    // A null result means no row matched the condition, so that check passed.
+                    if (cmdsql3.ExecuteOracleScalar() == null)
                     {
                         CheckSTNR = true;
                     }
-                    if (cmdsql4.ExecuteOracleScalar() != null)
+                    if (cmdsql4.ExecuteOracleScalar() == null)
                     {
                         CheckFS = true;
                     }
-                    if (cmdsql1.ExecuteOracleScalar() != null)
+                    if (cmdsql1.ExecuteOracleScalar() == null)
                     {
                         CheckKR = true;
                     }
@@ -366,15 +366,13 @@ namespace DBSwitch_2
             String strServerPath = inputTry.AltesSchema();
 
             // Bool
-            Boolean Final = true;
+            Boolean Final = ServerCheck(1);
 
             if (Final == true)
             {
                 // This loop runs exactly once, with y equal to 1.
                 for (int y = 1; y == 1; y++)
                 {
-                    Final = ServerCheck(y);
-
                     if (y == 1)
                     {
                         writer.WriteLine("Datenzustand auf Server " + strServerPath);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -9,11 +10,13 @@ namespace DBSwitch_2.Tests
 {
     /// <summary>
     /// A run folder holding the three input files, made the current directory as the program
-    /// expects, and the share folders /host/... that a test makes; all removed on Dispose.
+    /// expects, and the share folders /host/... that a test makes; all removed on Dispose. The
+    /// mail sink's maildir is emptied for each run.
     /// </summary>
     sealed class RunFolder : IDisposable
     {
         public const string Old = "dbsw-old", New = "dbsw-new", OC = "OC1";
+        const string Maildir = "/var/mail/duplex/new";
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "dbsw-run-" + Guid.NewGuid().ToString("N"));
         readonly string previous = Environment.CurrentDirectory;
         readonly HashSet<string> shares = new HashSet<string>();
@@ -26,6 +29,21 @@ namespace DBSwitch_2.Tests
             File.WriteAllText(Path.Combine(Dir, "NeuesSchema.txt"), New + "\n");
             File.WriteAllText(Path.Combine(Dir, "OrtsCode.txt"), OC + "\n");
             Environment.CurrentDirectory = Dir;
+            foreach (string mail in Directory.GetFiles(Maildir))
+                File.Delete(mail);
+        }
+
+        /// <summary>Runs DBSwitch_2.exe in this folder, as its users start it.</summary>
+        public void Start()
+        {
+            var start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DBSwitch_2.exe")) { WorkingDirectory = Dir, UseShellExecute = false };
+            using (Process program = Process.Start(start))
+                program.WaitForExit();
+        }
+
+        public static string Mails()
+        {
+            return string.Join("\n", Directory.GetFiles(Maildir).Select(File.ReadAllText));
         }
 
         /// <summary>Writes a file on a host's share, e.g. Share("h", "c$/x.txt", "...").</summary>
