@@ -179,7 +179,7 @@ namespace DBSwitch_2
             string str3 = DateTime.Now.Year.ToString();
             string str4;
             string str7;
-            string str5 = " \"sqlplus sys/SYS_PASSWORD@(DESCRIPTION=(ENABLE=BROKEN)(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)(Host=" + str + ")(Port=1526)))(CONNECT_DATA=(SID=DUPLEX))) @C:\\Temp\\Input\\KR_BACK\\KR_Reload" + Step.ToString() + ".sql >C:\\Temp\\KR_BACK" + Step.ToString() + ".log\" /NoWait";
+            string str5 = " \"sqlplus sys/SYS_PASSWORD@(DESCRIPTION=(ENABLE=BROKEN)(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)(Host=" + str + ")(Port=1526)))(CONNECT_DATA=(SID=DUPLEX))) @C:\\Temp\\Input\\KR_BACK\\KR_Reload" + Step.ToString() + ".sql >C:\\Temp\\KR_BACK" + Step.ToString() + ".log\"";
             string str6 = ".log";
             bool flag = false;
             bool flag2 = false;
@@ -229,6 +229,11 @@ namespace DBSwitch_2
                 process.Start();
                 process.WaitForExit();
                 Program.Waiting();
+                if (File.Exists(path) && File.ReadAllText(path).Contains("**** KR_Reload" + Step.ToString() + " finished successfully ****"))
+                {
+                    flag2 = true;
+                    return flag2;
+                }
                 if (i == 3)
                 {
                     MailAddress to = new MailAddress("admin@mail.example");

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace DBSwitch_2.Tests
@@ -50,11 +51,15 @@ namespace DBSwitch_2.Tests
         {
             using (var run = new RunFolder())
             {
-                for (int step = 1; step <= 5; step++)
-                    run.Share(RunFolder.New, "c$/Program Files/Duplex/Database/asm2logs/KR_Reload" + step + "_" + DateTime.Now.ToString("yyyyMMdd") + "_OC1.log",
-                        "**** KR_Reload" + step + " finished successfully ****\n");
+                Action<int> finished = step => run.Share(RunFolder.New, "c$/Program Files/Duplex/Database/asm2logs/KR_Reload" + step + "_" +
+                    DateTime.Now.ToString("yyyyMMdd") + "_OC1.log", "**** KR_Reload" + step + " finished successfully ****\n");
+                for (int step = 2; step <= 5; step++)
+                    finished(step);
+                // Step 1 finishes only in its rerun, while the program waits before reading its log again.
+                Task.Run(() => { run.Calls(2); finished(1); });
                 new actions().KRStepping();
-                run.AssertCalls(Enumerable.Range(1, 5).Select(step => @"KR_BACK\KR_Reload" + step + ".sql").ToArray());
+                run.AssertCalls(new[] { 1, 1, 2, 3, 4, 5 }.Select(step => @"KR_BACK\KR_Reload" + step + ".sql").ToArray());
+                Assert.DoesNotContain("KR Back", RunFolder.Mails());
             }
         }
 
