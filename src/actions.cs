@@ -351,7 +351,7 @@ namespace DBSwitch_2
             RegistryKey key3 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, str2).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\IMAGE", true);
             key3.SetValue("ServerPath", @"\\" + str + @"\Bilder$", RegistryValueKind.String);
             RegistryKey key4 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, str2).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\FLOW\\SupervisorRPC", true);
-            key4.SetValue("HostName", @"\\" + str + @"\Bilder$", RegistryValueKind.String);
+            key4.SetValue("HostName", str, RegistryValueKind.String);
             for (int i = 0; i < list.Count; i++)
             {
                 RegistryKey key5 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, list[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\COMMON\\Server", true);
@@ -361,7 +361,7 @@ namespace DBSwitch_2
                 RegistryKey key7 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, list[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\IMAGE", true);
                 key7.SetValue("ServerPath", @"\\" + str + @"\Bilder$", RegistryValueKind.String);
                 RegistryKey key8 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, list[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\FLOW\\SupervisorRPC", true);
-                key8.SetValue("HostName", @"\\" + str + @"\Bilder$", RegistryValueKind.String);
+                key8.SetValue("HostName", str, RegistryValueKind.String);
             }
             for (int j = 0; j < list.Count; j++)
             {
