@@ -21,6 +21,7 @@ namespace DBSwitch_2
         {
             StreamReader reader = new StreamReader(Environment.CurrentDirectory.ToString() + @"\AltesSchema.txt");
             string str = reader.ReadLine();
+            reader.Close();
             string contents = File.ReadAllText(@"\\" + str + @"\c$\ORACLE\ORA81\database\initduplex.ora");
             if (!contents.Contains("job_queue_processes = 10"))
             {
@@ -48,7 +49,7 @@ namespace DBSwitch_2
             string str3 = " \"sqlplus dus/DUS_PASSWORD @C:\\Temp\\Input\\Server.sql >C:\\Temp\\ServerIndividual.log\"";
             Process process = new Process();
             process.StartInfo.FileName = "Robocopy.exe";
-            process.StartInfo.Arguments = "\\\\" + str + "\\c$\\Temp\\Input /MIR /LOG:" + Environment.CurrentDirectory + @"\Logs\CopyFilesToServer.log";
+            process.StartInfo.Arguments = " " + Environment.CurrentDirectory + "\\Input \\\\" + str + "\\c$\\Temp\\Input /MIR /LOG:" + Environment.CurrentDirectory + @"\Logs\CopyFilesToServer.log";
             Process process2 = new Process();
             process2.StartInfo.FileName = "xcmd.exe";
             process2.StartInfo.Arguments = " \\\\" + str + str2;

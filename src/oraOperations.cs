@@ -95,6 +95,7 @@ namespace DBSwitch_2
                 sInfo.Add(InputStatementBack6.ExecuteOracleScalar()); //PST_NR.
                 sInfo.Add(InputStatementBack7.ExecuteOracleScalar()); //PST_ONRP.
                 sInfo.Add(InputStatementBack8.ExecuteOracleScalar()); //WS.
+                conVersion.Close();
             }
             catch (OracleException)
             {}
@@ -248,6 +249,7 @@ namespace DBSwitch_2
                 catch (OracleException)
                 {}
             }
+            writer.Close();
         }
         //*********************************************************************************************
         
@@ -412,6 +414,7 @@ namespace DBSwitch_2
                     }
                 }
             }
+            writer.Close();
         }
         //*********************************************************************************************
         public void ServerSchemaMutation()

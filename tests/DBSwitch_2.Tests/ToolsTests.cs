@@ -41,7 +41,7 @@ namespace DBSwitch_2.Tests
             using (var run = new RunFolder())
             {
                 new actions().ClientServerScript();
-                run.AssertCalls(@"Robocopy.exe \dbsw-newc$TempInput /MIR", @"xcmd.exe \dbsw-new sqlplus dus/DUS_PASSWORD @C:\Temp\Input\Server.sql",
+                run.AssertCalls("Robocopy.exe " + run.Dir + @"Input \dbsw-newc$TempInput /MIR", @"xcmd.exe \dbsw-new sqlplus dus/DUS_PASSWORD @C:\Temp\Input\Server.sql",
                     @"xcmd.exe \dbsw-new sqlplus duc/DUC_PASSWORD @C:\Temp\Input\Client.sql");
             }
         }
