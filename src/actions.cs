@@ -2,6 +2,7 @@ namespace DBSwitch_2
 {
     using System;
     using System.Collections;
+    using System.Configuration;
     using System.Diagnostics;
     using System.IO;
     using System.Net.Mail;
@@ -12,7 +13,7 @@ namespace DBSwitch_2
     {
         private ArrayList arrPstIntern = new ArrayList();
         private string strClientDB = "clnt";
-        private string strInternal = "INTERNAL_PASSWORD";
+        private string strInternal = ConfigurationManager.AppSettings["InternalPassword"];
         private string strKZNrzeil = "0";
         private string strOldWsDel = "0";
         private string strServerDB = "serv";
@@ -45,8 +46,8 @@ namespace DBSwitch_2
         {
             input input = new input();
             string str = input.NeuesSchema();
-            string str2 = " \"sqlplus duc/DUC_PASSWORD @C:\\Temp\\Input\\Client.sql >C:\\Temp\\ClientIndividual.log \"";
-            string str3 = " \"sqlplus dus/DUS_PASSWORD @C:\\Temp\\Input\\Server.sql >C:\\Temp\\ServerIndividual.log\"";
+            string str2 = " \"sqlplus duc/" + ConfigurationManager.AppSettings["DucPassword"] + " @C:\\Temp\\Input\\Client.sql >C:\\Temp\\ClientIndividual.log \"";
+            string str3 = " \"sqlplus dus/" + ConfigurationManager.AppSettings["DusPassword"] + " @C:\\Temp\\Input\\Server.sql >C:\\Temp\\ServerIndividual.log\"";
             Process process = new Process();
             process.StartInfo.FileName = "Robocopy.exe";
             process.StartInfo.Arguments = " " + Environment.CurrentDirectory + "\\Input \\\\" + str + "\\c$\\Temp\\Input /MIR /LOG:" + Environment.CurrentDirectory + @"\Logs\CopyFilesToServer.log";
@@ -180,7 +181,7 @@ namespace DBSwitch_2
             string str3 = DateTime.Now.Year.ToString();
             string str4;
             string str7;
-            string str5 = " \"sqlplus sys/SYS_PASSWORD@(DESCRIPTION=(ENABLE=BROKEN)(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)(Host=" + str + ")(Port=1526)))(CONNECT_DATA=(SID=DUPLEX))) @C:\\Temp\\Input\\KR_BACK\\KR_Reload" + Step.ToString() + ".sql >C:\\Temp\\KR_BACK" + Step.ToString() + ".log\"";
+            string str5 = " \"sqlplus sys/" + ConfigurationManager.AppSettings["SysPassword"] + "@(DESCRIPTION=(ENABLE=BROKEN)(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)(Host=" + str + ")(Port=1526)))(CONNECT_DATA=(SID=DUPLEX))) @C:\\Temp\\Input\\KR_BACK\\KR_Reload" + Step.ToString() + ".sql >C:\\Temp\\KR_BACK" + Step.ToString() + ".log\"";
             string str6 = ".log";
             bool flag = false;
             bool flag2 = false;
@@ -326,7 +327,7 @@ namespace DBSwitch_2
             writer.WriteLine("Define internal_pwd=" + this.strInternal);
             writer.WriteLine("Define Database=" + this.strServerDB);
             writer.WriteLine("Define DSC=" + list2[2].ToString());
-            writer.WriteLine("Define DSC_PWD=DSC_PASSWORD");
+            writer.WriteLine("Define DSC_PWD=" + ConfigurationManager.AppSettings["DscPassword"]);
             foreach (object obj2 in list)
             {
                 writer.WriteLine(obj2.ToString());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using System.Collections;
+using System.Configuration;
 using System.Data;
 using System.Data.OracleClient;
 
@@ -40,7 +41,7 @@ namespace DBSwitch_2
             string orConXString = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
                 "(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)" +
                 "(Host=" + sAltesSchema + ")(Port=1526)))" +
-                "(CONNECT_DATA=(SID=DUPLEX))); User ID= dus; Password=<server-password>; Integrated Security=No";
+                "(CONNECT_DATA=(SID=DUPLEX))); User ID= dus; Password=" + ConfigurationManager.AppSettings["ServerPassword"] + "; Integrated Security=No";
 
             //Select statement Version           
             string orConVersion = "select INT_CODE_CHAR from PST_INTERNAL_CODE where CODE_ID='VERSION'";
@@ -129,7 +130,7 @@ namespace DBSwitch_2
             string orConXString = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
                 "(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)" +
                 "(Host=" + strServerPath + ")(Port=1526)))" +
-                "(CONNECT_DATA=(SID=DUPLEX))); User ID= dus; Password=<server-password>; Integrated Security=No";
+                "(CONNECT_DATA=(SID=DUPLEX))); User ID= dus; Password=" + ConfigurationManager.AppSettings["ServerPassword"] + "; Integrated Security=No";
             //Select Statement  
             string orConsql1 = "Select WS_ID from WS order by WS_ID";
             OracleConnection conKR = new OracleConnection(orConXString);
@@ -186,7 +187,7 @@ namespace DBSwitch_2
                 string clientConXString = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
                     "(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)" +
                     "(Host=" + AllClients[i] + ")(Port=1526)))" +
-                    "(CONNECT_DATA=(SID=DUPLEX))); User ID= duc; Password=<client-password>; Integrated Security=No";
+                    "(CONNECT_DATA=(SID=DUPLEX))); User ID= duc; Password=" + ConfigurationManager.AppSettings["ClientPassword"] + "; Integrated Security=No";
 
                 cliconn = new OracleConnection(clientConXString);
 
@@ -282,7 +283,7 @@ namespace DBSwitch_2
             string orConXString = "DATA Source=(DESCRIPTION=(ENABLE=BROKEN)" +
                 "(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)" +
                 "(Host=" + strServerPath + ")(Port=1526)))" +
-                "(CONNECT_DATA=(SID=DUPLEX))); User ID=dus; Password=<server-password>; Integrated Security=No";
+                "(CONNECT_DATA=(SID=DUPLEX))); User ID=dus; Password=" + ConfigurationManager.AppSettings["ServerPassword"] + "; Integrated Security=No";
 
             OracleConnection conKR = new OracleConnection(orConXString);
             OracleCommand cmdsql1 = new OracleCommand(KR, conKR);
@@ -430,7 +431,7 @@ namespace DBSwitch_2
             string orSEDupConsql = "Data Source=(DESCRIPTION=(ENABLE=BROKEN)" +
                 "(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)" +
                 "(Host=" + "central-db.example" + ")(Port=1526)))" +
-                "(CONNECT_DATA=(SID=SEDUPLEX)));User ID=dupind; Password=<directory-password>; Integrated Security=No";
+                "(CONNECT_DATA=(SID=SEDUPLEX)));User ID=dupind; Password=" + ConfigurationManager.AppSettings["DirectoryPassword"] + "; Integrated Security=No";
             OracleConnection conSEDUP = new OracleConnection(orSEDupConsql);
             // Sets the new server name and ALIVE=1 on the central row for this location code. If
             // no row has that OC, nothing changes and no error is raised.
@@ -467,7 +468,7 @@ namespace DBSwitch_2
             // connection string
             string orConSnapShotServer = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
                 "(ADDRESS_LIST=(ADDRESS =(COMMUNITY=tcp.world)(PROTOCOL=TCP)" +
-                "(Host=" + strServer + ")(Port=1526 )))(CONNECT_DATA=(SID=DUPLEX))); User ID=dus; Password=<server-password>; Integrated Security=No";
+                "(Host=" + strServer + ")(Port=1526 )))(CONNECT_DATA=(SID=DUPLEX))); User ID=dus; Password=" + ConfigurationManager.AppSettings["ServerPassword"] + "; Integrated Security=No";
             OracleConnection conSnapShotServer = new OracleConnection(orConSnapShotServer);
             OracleCommand cmdSnapshotServer = new OracleCommand("DUPLEX_REPL.REFRESH('CHECKALL','Y','ALL')", conSnapShotServer);
             cmdSnapshotServer.CommandType = CommandType.StoredProcedure;
@@ -493,7 +494,7 @@ namespace DBSwitch_2
             // connection string
             string orConSnapServer = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
                 "(ADDRESS_LIST=(ADDRESS =(COMMUNITY=tcp.world)(PROTOCOL=TCP)" +
-                "(Host=" + strServer + ")(Port=1526 )))(CONNECT_DATA=(SID=DUPLEX))); User ID=duc; Password=<client-password>; Integrated Security=No";
+                "(Host=" + strServer + ")(Port=1526 )))(CONNECT_DATA=(SID=DUPLEX))); User ID=duc; Password=" + ConfigurationManager.AppSettings["ClientPassword"] + "; Integrated Security=No";
             OracleConnection conSnapServer = new OracleConnection(orConSnapServer);
             OracleCommand cmdSnapshotServer = new OracleCommand("duplex_repl_duc.refresh_all_minus_postkonto('Y')", conSnapServer);
             cmdSnapshotServer.CommandType = CommandType.StoredProcedure;
@@ -521,7 +522,7 @@ namespace DBSwitch_2
             //connection string 
             string orConOld = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
                 "(ADDRESS_LIST=(ADDRESS =(COMMUNITY=tcp.world)(PROTOCOL=TCP)" +
-                "(Host=" + strOldServerPath + ")(Port=1526 )))(CONNECT_DATA=(SID=DUPLEX))); User ID=dus; Password=<server-password>; Integrated Security=No";
+                "(Host=" + strOldServerPath + ")(Port=1526 )))(CONNECT_DATA=(SID=DUPLEX))); User ID=dus; Password=" + ConfigurationManager.AppSettings["ServerPassword"] + "; Integrated Security=No";
             //Update statement           
             string orSchemaOld = "UPDATE PST_INTERNAL_CODE set INT_CODE_CHAR=:strNewServerPara where CODE_ID='PST_SERVER'";
             //Connection
