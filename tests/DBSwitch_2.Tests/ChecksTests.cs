@@ -4,8 +4,8 @@ using Xunit;
 namespace DBSwitch_2.Tests
 {
     /// <summary>
-    /// The start (J1) and the pre-switch checks: job queue (J4), client queues (J5), server data
-    /// (J6). Where a check ends the process, the program runs as its users start it.
+    /// The start and the pre-switch checks: job queue, client queues, server data. Where a check
+    /// ends the process, the program runs as its users start it.
     /// </summary>
     public class ChecksTests
     {

@@ -4,7 +4,10 @@ using Xunit;
 
 namespace DBSwitch_2.Tests
 {
-    /// <summary>The jobs that read and write the Oracle hosts: J2, J3, J7, J10, J11, J13, J15.</summary>
+    /// <summary>
+    /// The jobs that read and write the Oracle hosts: the client list, the PST values, the central
+    /// entry, the two individualisation scripts, the snapshot refreshes and the old schema's update.
+    /// </summary>
     public class DatabaseTests
     {
         const string Central = "central-db.example";

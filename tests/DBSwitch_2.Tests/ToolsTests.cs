@@ -7,8 +7,9 @@ using Xunit;
 namespace DBSwitch_2.Tests
 {
     /// <summary>
-    /// The jobs that start Windows tools on the hosts: J8, J12, J14, J16, J17, J18. Mono splits the
-    /// arguments by shell rules, so the recorded calls lack the unquoted backslashes.
+    /// The jobs that start Windows tools on the hosts: the copies, the scripts' run, the KR reloads,
+    /// the clean-up and the reboots. Mono splits the arguments by shell rules, so the recorded calls
+    /// lack the unquoted backslashes.
     /// </summary>
     public class ToolsTests
     {
