@@ -32,10 +32,10 @@ namespace DBSwitch_2
         /// </summary>
         public string OrtsCode()
         {
-            StreamReader streamReaderNew = new StreamReader(Environment.CurrentDirectory + "\\OrtsCode.txt");
-            String sNeuesSchema = streamReaderNew.ReadLine();
-            streamReaderNew.Close();
-            return sNeuesSchema;
+            StreamReader streamReaderOrtsCode = new StreamReader(Environment.CurrentDirectory + "\\OrtsCode.txt");
+            String sOrtsCode = streamReaderOrtsCode.ReadLine();
+            streamReaderOrtsCode.Close();
+            return sOrtsCode;
         }
     }
 }
