@@ -34,8 +34,6 @@ namespace DBSwitch_2
             input InputInformation = new input();
             String sAltesSchema = InputInformation.AltesSchema();
             String sNeuesSchema = InputInformation.NeuesSchema();
-            // The WS lookup below uses the new server name as its WS_ID key.
-            String sPstToNumber = sNeuesSchema;
 
             // connection string 
             string orConXString = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
@@ -51,7 +49,7 @@ namespace DBSwitch_2
             //Select statement ECO_SCHAPO
             string orConEcoSchapo = "select INT_CODE_CHAR from PST_INTERNAL_CODE where CODE_ID='ECO_SCHAPO'";
             //Select statement PST_LANG
-            string orConEtatSTorm = "select INT_CODE_CHAR from PST_INTERNAL_CODE where CODE_ID='PST_LANG'";
+            string orConPSTLang = "select INT_CODE_CHAR from PST_INTERNAL_CODE where CODE_ID='PST_LANG'";
             //Select Statement PST_LC 
             string orConPSTLC = "select INT_CODE_CHAR from PST_INTERNAL_CODE where CODE_ID='PST_LC'";
             //Select Statement PST_NR 
@@ -62,20 +60,20 @@ namespace DBSwitch_2
             string orConWS = "select WS_NR from WS where WS_ID=:strParaWSNR";
 
             //Connection
-            OracleConnection conVersion = new OracleConnection(orConXString);
-            OracleCommand InputStatement = new OracleCommand(orConVersion, conVersion);
-            OracleCommand InputStatementBack = new OracleCommand(orConDSC, conVersion);
-            OracleCommand InputStatementBack2 = new OracleCommand(orConDSCServer, conVersion);
-            OracleCommand InputStatementBack3 = new OracleCommand(orConEcoSchapo, conVersion);
-            OracleCommand InputStatementBack4 = new OracleCommand(orConEtatSTorm, conVersion);
-            OracleCommand InputStatementBack5 = new OracleCommand(orConPSTLC, conVersion);
-            OracleCommand InputStatementBack6 = new OracleCommand(orConPSTNR, conVersion);
-            OracleCommand InputStatementBack7 = new OracleCommand(orConPSTONRP, conVersion);
-            OracleCommand InputStatementBack8 = new OracleCommand(orConWS, conVersion);
+            OracleConnection conPST = new OracleConnection(orConXString);
+            OracleCommand cmdVersion = new OracleCommand(orConVersion, conPST);
+            OracleCommand cmdDSC = new OracleCommand(orConDSC, conPST);
+            OracleCommand cmdDSCServer = new OracleCommand(orConDSCServer, conPST);
+            OracleCommand cmdEcoSchapo = new OracleCommand(orConEcoSchapo, conPST);
+            OracleCommand cmdPSTLang = new OracleCommand(orConPSTLang, conPST);
+            OracleCommand cmdPSTLC = new OracleCommand(orConPSTLC, conPST);
+            OracleCommand cmdPSTNR = new OracleCommand(orConPSTNR, conPST);
+            OracleCommand cmdPSTONRP = new OracleCommand(orConPSTONRP, conPST);
+            OracleCommand cmdWS = new OracleCommand(orConWS, conPST);
 
-            // Bound by name to :strParaWSNR, so the value is passed as a bind variable and never
-            // spliced into the SQL.
-            InputStatementBack8.Parameters.Add("strParaWSNR", OracleType.VarChar).Value = sPstToNumber;
+            // The new server name is the WS_ID key. Bound by name to :strParaWSNR, so the value is
+            // passed as a bind variable and never spliced into the SQL.
+            cmdWS.Parameters.Add("strParaWSNR", OracleType.VarChar).Value = sNeuesSchema;
             
             // Callers read results by position: 0 Version, 1 DSC connect string, 2 DSC server, 3
             // ECO_SCHAPO, 4 PST_LANG, 5 PST_LC, 6 PST_NR, 7 PST_ONRP, 8 WS. If an Oracle error
@@ -83,20 +81,20 @@ namespace DBSwitch_2
             // missing.
             try
             {
-                conVersion.Open();
+                conPST.Open();
                 // ExecuteOracleScalar returns the first column of the first row as an Oracle type,
                 // or null when no row matches. A missing CODE_ID therefore adds a null entry and
                 // keeps the index order.
-                sInfo.Add(InputStatement.ExecuteOracleScalar()); //Version.
-                sInfo.Add(InputStatementBack.ExecuteOracleScalar()); //DSC Connect String.
-                sInfo.Add(InputStatementBack2.ExecuteOracleScalar()); //DSC Servername.
-                sInfo.Add(InputStatementBack3.ExecuteOracleScalar()); //ECO SCHAPO.
-                sInfo.Add(InputStatementBack4.ExecuteOracleScalar()); //PST_LANG.
-                sInfo.Add(InputStatementBack5.ExecuteOracleScalar()); //PST_LC.
-                sInfo.Add(InputStatementBack6.ExecuteOracleScalar()); //PST_NR.
-                sInfo.Add(InputStatementBack7.ExecuteOracleScalar()); //PST_ONRP.
-                sInfo.Add(InputStatementBack8.ExecuteOracleScalar()); //WS.
-                conVersion.Close();
+                sInfo.Add(cmdVersion.ExecuteOracleScalar()); //Version.
+                sInfo.Add(cmdDSC.ExecuteOracleScalar()); //DSC Connect String.
+                sInfo.Add(cmdDSCServer.ExecuteOracleScalar()); //DSC Servername.
+                sInfo.Add(cmdEcoSchapo.ExecuteOracleScalar()); //ECO SCHAPO.
+                sInfo.Add(cmdPSTLang.ExecuteOracleScalar()); //PST_LANG.
+                sInfo.Add(cmdPSTLC.ExecuteOracleScalar()); //PST_LC.
+                sInfo.Add(cmdPSTNR.ExecuteOracleScalar()); //PST_NR.
+                sInfo.Add(cmdPSTONRP.ExecuteOracleScalar()); //PST_ONRP.
+                sInfo.Add(cmdWS.ExecuteOracleScalar()); //WS.
+                conPST.Close();
             }
             catch (OracleException)
             {}
@@ -120,11 +118,10 @@ namespace DBSwitch_2
         public ArrayList allClients()
         {
             //Filedatenabfrage
-            input inputTry = new input();
+            input inputFiles = new input();
             ArrayList ClientList = new ArrayList();
-            String strClientPath = inputTry.OrtsCode();
-            String strServerPath = inputTry.AltesSchema();
-            String strClientPathTwo = strClientPath;
+            String strOrtsCode = inputFiles.OrtsCode();
+            String strServerPath = inputFiles.AltesSchema();
 
             // build connection string 
             string orConXString = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
@@ -133,19 +130,19 @@ namespace DBSwitch_2
                 "(CONNECT_DATA=(SID=DUPLEX))); User ID= dus; Password=" + ConfigurationManager.AppSettings["ServerPassword"] + "; Integrated Security=No";
             //Select Statement  
             string orConsql1 = "Select WS_ID from WS order by WS_ID";
-            OracleConnection conKR = new OracleConnection(orConXString);
-            OracleCommand cmdsql1 = new OracleCommand(orConsql1, conKR);
+            OracleConnection conClients = new OracleConnection(orConXString);
+            OracleCommand cmdClients = new OracleCommand(orConsql1, conClients);
 
             try
             {
-                conKR.Open();
-                OracleDataReader ReadAllClients = cmdsql1.ExecuteReader();
+                conClients.Open();
+                OracleDataReader ReadAllClients = cmdClients.ExecuteReader();
 
                 while (ReadAllClients.Read())
                 {
                     ClientList.Add(ReadAllClients.GetString(0));
                 }
-                conKR.Close();
+                conClients.Close();
             }
 
 
@@ -165,7 +162,7 @@ namespace DBSwitch_2
         {
             // The log file is overwritten on every run. The Logs folder must already exist, which
             // FolderCreation in Main ensures.
-            System.IO.StreamWriter writer = new System.IO.StreamWriter(Environment.CurrentDirectory.ToString() + "\\Logs\\Clients.log");
+            System.IO.StreamWriter writer = new System.IO.StreamWriter(Environment.CurrentDirectory + "\\Logs\\Clients.log");
 
             ArrayList NonEmpty = new ArrayList();
             ArrayList AllClients = new ArrayList();
@@ -260,11 +257,10 @@ namespace DBSwitch_2
         public Boolean ServerCheck(int Step)
         {
             //Filedatenabfrage
-            input inputTry = new input();
-            String strServerPath = inputTry.AltesSchema();
+            input inputFiles = new input();
+            String strServerPath = inputFiles.AltesSchema();
 
             // Bool
-            ArrayList NonEmpty = new ArrayList();
             Boolean Result = false;
             Boolean CheckKR = false;
             Boolean CheckSTNR = false;
@@ -286,13 +282,13 @@ namespace DBSwitch_2
                 "(CONNECT_DATA=(SID=DUPLEX))); User ID=dus; Password=" + ConfigurationManager.AppSettings["ServerPassword"] + "; Integrated Security=No";
 
             OracleConnection conKR = new OracleConnection(orConXString);
-            OracleCommand cmdsql1 = new OracleCommand(KR, conKR);
-            OracleCommand cmdsql2 = new OracleCommand(TA, conKR);
-            OracleCommand cmdsql3 = new OracleCommand(STNR, conKR);
-            OracleCommand cmdsql4 = new OracleCommand(FS, conKR);
+            OracleCommand cmdKR = new OracleCommand(KR, conKR);
+            OracleCommand cmdTA = new OracleCommand(TA, conKR);
+            OracleCommand cmdSTNR = new OracleCommand(STNR, conKR);
+            OracleCommand cmdFS = new OracleCommand(FS, conKR);
             // kr_send.send_OK is run only after every check has passed.
-            OracleCommand cmdsql6 = new OracleCommand("kr_send.send_OK", conKR);
-            cmdsql6.CommandType = CommandType.StoredProcedure;
+            OracleCommand cmdSendOK = new OracleCommand("kr_send.send_OK", conKR);
+            cmdSendOK.CommandType = CommandType.StoredProcedure;
 
             try
             {
@@ -300,25 +296,25 @@ namespace DBSwitch_2
 
                 try
                 {
-                    cmdsql1.ExecuteOracleScalar();
-                    cmdsql2.ExecuteOracleScalar();
-                    cmdsql3.ExecuteOracleScalar();
-                    cmdsql4.ExecuteOracleScalar();
+                    cmdKR.ExecuteOracleScalar();
+                    cmdTA.ExecuteOracleScalar();
+                    cmdSTNR.ExecuteOracleScalar();
+                    cmdFS.ExecuteOracleScalar();
 
-                    if (cmdsql2.ExecuteOracleScalar().ToString() != "0")
+                    if (cmdTA.ExecuteOracleScalar().ToString() != "0")
                     {
                         CheckTAOK = true;
                     }
                     // A null result means no row matched the condition, so that check passed.
-                    if (cmdsql3.ExecuteOracleScalar() == null)
+                    if (cmdSTNR.ExecuteOracleScalar() == null)
                     {
                         CheckSTNR = true;
                     }
-                    if (cmdsql4.ExecuteOracleScalar() == null)
+                    if (cmdFS.ExecuteOracleScalar() == null)
                     {
                         CheckFS = true;
                     }
-                    if (cmdsql1.ExecuteOracleScalar() == null)
+                    if (cmdKR.ExecuteOracleScalar() == null)
                     {
                         CheckKR = true;
                     }
@@ -345,11 +341,11 @@ namespace DBSwitch_2
 
                 // Result is true only when all four flags are true. Otherwise it is false and
                 // send_OK is not run.
-                Result = ((CheckTAOK == true) && (CheckSTNR != false) && (CheckFS != false)) ? CheckKR : false;
+                Result = CheckTAOK && CheckSTNR && CheckFS && CheckKR;
 
                 if (Result == true)
                 {
-                    cmdsql6.ExecuteNonQuery();
+                    cmdSendOK.ExecuteNonQuery();
                 }
 
                 conKR.Close();
@@ -363,10 +359,10 @@ namespace DBSwitch_2
         {
             // The log is overwritten on every run and needs the Logs folder created by
             // FolderCreation.
-            System.IO.StreamWriter writer = new System.IO.StreamWriter(Environment.CurrentDirectory.ToString() + "\\Logs\\Server.log");
+            System.IO.StreamWriter writer = new System.IO.StreamWriter(Environment.CurrentDirectory + "\\Logs\\Server.log");
             //Filedatenabfrage
-            input inputTry = new input();
-            String strServerPath = inputTry.AltesSchema();
+            input inputFiles = new input();
+            String strServerPath = inputFiles.AltesSchema();
 
             // Bool
             Boolean Final = ServerCheck(1);
@@ -421,11 +417,9 @@ namespace DBSwitch_2
         public void ServerSchemaMutation()
         {
             //Filedatenabfrage
-            input inputTry = new input();
-            String strServerPath = inputTry.NeuesSchema();
-            String strOCPath = inputTry.OrtsCode();
-            String strPostServer = strServerPath;
-            String strOC = strOCPath;
+            input inputFiles = new input();
+            String strNewServerPath = inputFiles.NeuesSchema();
+            String strOC = inputFiles.OrtsCode();
 
             // SEDUPLEX Connection
             string orSEDupConsql = "Data Source=(DESCRIPTION=(ENABLE=BROKEN)" +
@@ -438,7 +432,7 @@ namespace DBSwitch_2
             string orSEDupPostsql = "UPDATE POSTSTELLE_DUP set PSTSERVER=:strPstServPara, ALIVE=1 where OC=:strOCServParam";
             OracleCommand cmdsqlPost = new OracleCommand(orSEDupPostsql, conSEDUP);
 
-            cmdsqlPost.Parameters.Add("strPstServPara", OracleType.VarChar).Value = strPostServer;
+            cmdsqlPost.Parameters.Add("strPstServPara", OracleType.VarChar).Value = strNewServerPath;
             cmdsqlPost.Parameters.Add("strOCServParam", OracleType.VarChar).Value = strOC;
 
             try
@@ -450,7 +444,7 @@ namespace DBSwitch_2
             catch (OracleException ex)
             {
                 // Each failure overwrites this log with the latest Oracle error only.
-                using (System.IO.StreamWriter writer = new System.IO.StreamWriter(Environment.CurrentDirectory.ToString() + "\\Logs\\SEDuplex_ServerSchemaMutation.log"))
+                using (System.IO.StreamWriter writer = new System.IO.StreamWriter(Environment.CurrentDirectory + "\\Logs\\SEDuplex_ServerSchemaMutation.log"))
                 {
                     writer.WriteLine("Probleme beim ServerSchema mutieren");
                     writer.WriteLine("Folgener Oracle Fehler trat um " + DateTime.Now.ToLongTimeString() + " auf:");
@@ -492,18 +486,18 @@ namespace DBSwitch_2
             String strServer = inputServer.NeuesSchema();
 
             // connection string
-            string orConSnapServer = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
+            string orConSnapShotClient = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
                 "(ADDRESS_LIST=(ADDRESS =(COMMUNITY=tcp.world)(PROTOCOL=TCP)" +
                 "(Host=" + strServer + ")(Port=1526 )))(CONNECT_DATA=(SID=DUPLEX))); User ID=duc; Password=" + ConfigurationManager.AppSettings["ClientPassword"] + "; Integrated Security=No";
-            OracleConnection conSnapServer = new OracleConnection(orConSnapServer);
-            OracleCommand cmdSnapshotServer = new OracleCommand("duplex_repl_duc.refresh_all_minus_postkonto('Y')", conSnapServer);
-            cmdSnapshotServer.CommandType = CommandType.StoredProcedure;
+            OracleConnection conSnapShotClient = new OracleConnection(orConSnapShotClient);
+            OracleCommand cmdSnapshotClient = new OracleCommand("duplex_repl_duc.refresh_all_minus_postkonto('Y')", conSnapShotClient);
+            cmdSnapshotClient.CommandType = CommandType.StoredProcedure;
 
             try
             {
-                conSnapServer.Open();
-                cmdSnapshotServer.ExecuteNonQuery();
-                conSnapServer.Close();
+                conSnapShotClient.Open();
+                cmdSnapshotClient.ExecuteNonQuery();
+                conSnapShotClient.Close();
             }
             catch (OracleException)
             {}
@@ -527,13 +521,13 @@ namespace DBSwitch_2
             string orSchemaOld = "UPDATE PST_INTERNAL_CODE set INT_CODE_CHAR=:strNewServerPara where CODE_ID='PST_SERVER'";
             //Connection
             OracleConnection conOld = new OracleConnection(orConOld);
-            OracleCommand InputStatementOld = new OracleCommand(orSchemaOld, conOld);
-            InputStatementOld.Parameters.Add("strNewServerPara", OracleType.VarChar).Value = strNewServerPath;
+            OracleCommand cmdSchemaOld = new OracleCommand(orSchemaOld, conOld);
+            cmdSchemaOld.Parameters.Add("strNewServerPara", OracleType.VarChar).Value = strNewServerPath;
 
             try
             {
                 conOld.Open();
-                InputStatementOld.ExecuteNonQuery();
+                cmdSchemaOld.ExecuteNonQuery();
                 conOld.Close();
             }
             catch (Exception)
