@@ -50,7 +50,7 @@ namespace DBSwitch_2
             Console.WriteLine("Neues SQL Server Individualisierungs-Script wird erstellt...");
             action.SqlServerScriptErstellung();
             Console.WriteLine("Kopieren der Sql Individualisierungs-Scripts auf das neue ServerSchema in der Ordner C:\\Temp...");
-            action.SqlCriptsCopy();
+            action.SqlScriptsCopy();
             Console.WriteLine("Die ServerSnapShots werden auf dem neuen ServerSchema ausgeführt...");
             // Both snapshot refreshes run before the old schema is deactivated, so the old server
             // stays untouched until then.

@@ -6,7 +6,6 @@ namespace DBSwitch_2
     using System.Diagnostics;
     using System.IO;
     using System.Net.Mail;
-    using System.Runtime.InteropServices;
     using Microsoft.Win32;
 
     internal class actions
@@ -20,13 +19,13 @@ namespace DBSwitch_2
 
         public void JobQueProcesses()
         {
-            StreamReader reader = new StreamReader(Environment.CurrentDirectory.ToString() + @"\AltesSchema.txt");
-            string str = reader.ReadLine();
+            StreamReader reader = new StreamReader(Environment.CurrentDirectory + @"\AltesSchema.txt");
+            string strOldServer = reader.ReadLine();
             reader.Close();
-            string contents = File.ReadAllText(@"\\" + str + @"\c$\ORACLE\ORA81\database\initduplex.ora");
+            string contents = File.ReadAllText(@"\\" + strOldServer + @"\c$\ORACLE\ORA81\database\initduplex.ora");
             if (!contents.Contains("job_queue_processes = 10"))
             {
-                using (StreamWriter writer = new StreamWriter(Environment.CurrentDirectory.ToString() + @"\Logs\JobQuestatus.log"))
+                using (StreamWriter writer = new StreamWriter(Environment.CurrentDirectory + @"\Logs\JobQuestatus.log"))
                 {
                     writer.WriteLine(DateTime.Now.ToLongDateString() + " Job Queue Process nicht auf 10");
                     writer.Flush();
@@ -35,9 +34,9 @@ namespace DBSwitch_2
             }
             else
             {
-                using (StreamWriter writer2 = new StreamWriter(Environment.CurrentDirectory.ToString() + @"\Logs\JobQuestatus.log"))
+                using (StreamWriter writer = new StreamWriter(Environment.CurrentDirectory + @"\Logs\JobQuestatus.log"))
                 {
-                    writer2.WriteLine(DateTime.Now.ToLongDateString() + " Job Queue Process ist  auf 10");
+                    writer.WriteLine(DateTime.Now.ToLongDateString() + " Job Queue Process ist  auf 10");
                 }
             }
         }
@@ -45,130 +44,130 @@ namespace DBSwitch_2
         public void ClientServerScript()
         {
             input input = new input();
-            string str = input.NeuesSchema();
-            string str2 = " \"sqlplus duc/" + ConfigurationManager.AppSettings["DucPassword"] + " @C:\\Temp\\Input\\Client.sql >C:\\Temp\\ClientIndividual.log \"";
-            string str3 = " \"sqlplus dus/" + ConfigurationManager.AppSettings["DusPassword"] + " @C:\\Temp\\Input\\Server.sql >C:\\Temp\\ServerIndividual.log\"";
-            Process process = new Process();
-            process.StartInfo.FileName = "Robocopy.exe";
-            process.StartInfo.Arguments = " " + Environment.CurrentDirectory + "\\Input \\\\" + str + "\\c$\\Temp\\Input /MIR /LOG:" + Environment.CurrentDirectory + @"\Logs\CopyFilesToServer.log";
-            Process process2 = new Process();
-            process2.StartInfo.FileName = "xcmd.exe";
-            process2.StartInfo.Arguments = " \\\\" + str + str2;
-            Process process3 = new Process();
-            process3.StartInfo.FileName = "xcmd.exe";
-            process3.StartInfo.Arguments = " \\\\" + str + str3;
-            process.Start();
-            process.WaitForExit();
-            if (process.HasExited)
+            string strNewServer = input.NeuesSchema();
+            string strClientScript = " \"sqlplus duc/" + ConfigurationManager.AppSettings["DucPassword"] + " @C:\\Temp\\Input\\Client.sql >C:\\Temp\\ClientIndividual.log \"";
+            string strServerScript = " \"sqlplus dus/" + ConfigurationManager.AppSettings["DusPassword"] + " @C:\\Temp\\Input\\Server.sql >C:\\Temp\\ServerIndividual.log\"";
+            Process processCopy = new Process();
+            processCopy.StartInfo.FileName = "Robocopy.exe";
+            processCopy.StartInfo.Arguments = " " + Environment.CurrentDirectory + "\\Input \\\\" + strNewServer + "\\c$\\Temp\\Input /MIR /LOG:" + Environment.CurrentDirectory + @"\Logs\CopyFilesToServer.log";
+            Process processClient = new Process();
+            processClient.StartInfo.FileName = "xcmd.exe";
+            processClient.StartInfo.Arguments = " \\\\" + strNewServer + strClientScript;
+            Process processServer = new Process();
+            processServer.StartInfo.FileName = "xcmd.exe";
+            processServer.StartInfo.Arguments = " \\\\" + strNewServer + strServerScript;
+            processCopy.Start();
+            processCopy.WaitForExit();
+            if (processCopy.HasExited)
             {
-                process3.Start();
-                process3.WaitForExit();
+                processServer.Start();
+                processServer.WaitForExit();
             }
-            if (process3.HasExited)
+            if (processServer.HasExited)
             {
-                process2.Start();
-                process2.WaitForExit();
+                processClient.Start();
+                processClient.WaitForExit();
             }
-            if (process3.HasExited)
+            if (processServer.HasExited)
             {
-                process2.Close();
-                process3.Close();
+                processClient.Close();
+                processServer.Close();
             }
         }
 
         public void ClientsReboot()
         {
             oraOperations operations = new oraOperations();
-            ArrayList list = new ArrayList();
+            ArrayList arrClients = new ArrayList();
             input input = new input();
-            string str = input.AltesSchema();
-            list = operations.allClients();
-            for (int i = 0; i < list.Count; i++)
+            string strOldServer = input.AltesSchema();
+            arrClients = operations.allClients();
+            for (int i = 0; i < arrClients.Count; i++)
             {
                 Process process = new Process();
                 process.StartInfo.FileName = "C:\\Program Files\\Resource Kit\\Shutdown.exe";
-                process.StartInfo.Arguments = " /r /m \\\\" + list[i].ToString() + " /c Restart nach DB Switch";
+                process.StartInfo.Arguments = " /r /m \\\\" + arrClients[i].ToString() + " /c Restart nach DB Switch";
                 process.Start();
             }
-            Process.Start(@"Shutdown.exe", " /r /m \\\\" + str + " /c TEST Shutdown");
+            Process.Start(@"Shutdown.exe", " /r /m \\\\" + strOldServer + " /c TEST Shutdown");
         }
 
         public void CleanUp()
         {
             input input = new input();
-            string str = input.AltesSchema();
-            string str2 = input.NeuesSchema();
-            string[] directories = Directory.GetDirectories("\\\\" + str + "\\Bilder$");
+            string strOldServer = input.AltesSchema();
+            string strNewServer = input.NeuesSchema();
+            string[] directories = Directory.GetDirectories("\\\\" + strOldServer + "\\Bilder$");
             string[] files = null;
-            foreach (string str3 in directories)
+            foreach (string directory in directories)
             {
-                files = Directory.GetFiles(str3);
-                foreach (string str4 in files)
+                files = Directory.GetFiles(directory);
+                foreach (string file in files)
                 {
                     try
                     {
-                        File.Delete(str4);
+                        File.Delete(file);
                     }
                     catch (Exception)
                     {
                     }
                 }
             }
-            foreach (string str5 in directories)
+            foreach (string directory in directories)
             {
                 try
                 {
-                    Directory.Delete(str5);
+                    Directory.Delete(directory);
                 }
                 catch (Exception)
                 {
                 }
             }
-            Process.Start(@"Robocopy.exe", " \\\\" + str2 + @"\C$\Temp " + Environment.CurrentDirectory.ToString() + "\\LogsServer\\ *.log");
+            Process.Start(@"Robocopy.exe", " \\\\" + strNewServer + @"\C$\Temp " + Environment.CurrentDirectory + "\\LogsServer\\ *.log");
         }
 
         public void CopyActions()
         {
             input input = new input();
             oraOperations operations = new oraOperations();
-            ArrayList list = new ArrayList();
-            list = operations.PSTInformations();
+            ArrayList arrPstInfo = new ArrayList();
+            arrPstInfo = operations.PSTInformations();
             string currentDirectory = Environment.CurrentDirectory;
-            string str2 = input.AltesSchema();
-            string str3 = input.NeuesSchema();
-            string str4 = list[0].ToString();
-            string str5 = "\\\\kitserver.example\\kit$\\W2K_C_DUPLEXTOOL_" + str4;
-            string str6 = " \\\\" + str2 + @"\Bilder$ \\" + str3 + @"\Bilder$ /MIR /LOG:" + currentDirectory + @"\Logs\Images.log";
-            string str7 = " \\\\" + str2 + @"\c$\Duplex\extrakt \\" + str3 + @"\c$\Duplex\extrakt /MIR /LOG:" + currentDirectory + @"\Logs\Extrakts.log";
-            string str8 = " " + str5 + @"\Individual " + currentDirectory + @"\Input\Individualisierung duplex_individualisierung_clientschema.sql duplex_individualisierung_serverschema.sql /LOG:" + currentDirectory + @"\Logs\SqlCopy.log";
-            string str9 = " " + str5 + @"\KR_BACK " + currentDirectory + @"\Input\KR_BACK KR_Reload1.sql KR_Reload2.sql KR_Reload3.sql KR_Reload4.sql KR_Reload5.sql /LOG:" + currentDirectory + @"\Logs\SqlCopy.log";
-            Process process = new Process();
-            Process process2 = new Process();
-            Process process3 = new Process();
-            Process process4 = new Process();
-            process.StartInfo.FileName = "Robocopy.exe";
-            process.StartInfo.Arguments = str6;
-            process2.StartInfo.FileName = "Robocopy.exe";
-            process2.StartInfo.Arguments = str7;
-            process3.StartInfo.FileName = "Robocopy.exe";
-            process3.StartInfo.Arguments = str8;
-            process4.StartInfo.FileName = "Robocopy.exe";
-            process4.StartInfo.Arguments = str9;
-            process.Start();
-            process.WaitForExit();
-            if (process.HasExited)
+            string strOldServer = input.AltesSchema();
+            string strNewServer = input.NeuesSchema();
+            string strVersion = arrPstInfo[0].ToString();
+            string strKitPath = "\\\\kitserver.example\\kit$\\W2K_C_DUPLEXTOOL_" + strVersion;
+            string strImagesArgs = " \\\\" + strOldServer + @"\Bilder$ \\" + strNewServer + @"\Bilder$ /MIR /LOG:" + currentDirectory + @"\Logs\Images.log";
+            string strExtraktsArgs = " \\\\" + strOldServer + @"\c$\Duplex\extrakt \\" + strNewServer + @"\c$\Duplex\extrakt /MIR /LOG:" + currentDirectory + @"\Logs\Extrakts.log";
+            string strIndividualArgs = " " + strKitPath + @"\Individual " + currentDirectory + @"\Input\Individualisierung duplex_individualisierung_clientschema.sql duplex_individualisierung_serverschema.sql /LOG:" + currentDirectory + @"\Logs\SqlCopy.log";
+            string strKrBackArgs = " " + strKitPath + @"\KR_BACK " + currentDirectory + @"\Input\KR_BACK KR_Reload1.sql KR_Reload2.sql KR_Reload3.sql KR_Reload4.sql KR_Reload5.sql /LOG:" + currentDirectory + @"\Logs\SqlCopy.log";
+            Process processImages = new Process();
+            Process processExtrakts = new Process();
+            Process processIndividual = new Process();
+            Process processKrBack = new Process();
+            processImages.StartInfo.FileName = "Robocopy.exe";
+            processImages.StartInfo.Arguments = strImagesArgs;
+            processExtrakts.StartInfo.FileName = "Robocopy.exe";
+            processExtrakts.StartInfo.Arguments = strExtraktsArgs;
+            processIndividual.StartInfo.FileName = "Robocopy.exe";
+            processIndividual.StartInfo.Arguments = strIndividualArgs;
+            processKrBack.StartInfo.FileName = "Robocopy.exe";
+            processKrBack.StartInfo.Arguments = strKrBackArgs;
+            processImages.Start();
+            processImages.WaitForExit();
+            if (processImages.HasExited)
             {
-                process2.Start();
-                process2.WaitForExit();
+                processExtrakts.Start();
+                processExtrakts.WaitForExit();
             }
-            if (process2.HasExited)
+            if (processExtrakts.HasExited)
             {
-                process3.Start();
-                process3.WaitForExit();
+                processIndividual.Start();
+                processIndividual.WaitForExit();
             }
-            if (process3.HasExited)
+            if (processIndividual.HasExited)
             {
-                process4.Start();
+                processKrBack.Start();
             }
             Program.Waiting();
         }
@@ -176,36 +175,34 @@ namespace DBSwitch_2
         public bool KRBack(int Step)
         {
             input input = new input();
-            string str = input.NeuesSchema();
-            string str2 = input.OrtsCode();
-            string str3 = DateTime.Now.Year.ToString();
-            string str4;
-            string str7;
-            string str5 = " \"sqlplus sys/" + ConfigurationManager.AppSettings["SysPassword"] + "@(DESCRIPTION=(ENABLE=BROKEN)(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)(Host=" + str + ")(Port=1526)))(CONNECT_DATA=(SID=DUPLEX))) @C:\\Temp\\Input\\KR_BACK\\KR_Reload" + Step.ToString() + ".sql >C:\\Temp\\KR_BACK" + Step.ToString() + ".log\"";
-            string str6 = ".log";
-            bool flag = false;
-            bool flag2 = false;
+            string strNewServer = input.NeuesSchema();
+            string strOrtsCode = input.OrtsCode();
+            string strYear = DateTime.Now.Year.ToString();
+            string strMonth;
+            string strDay;
+            string strReload = " \"sqlplus sys/" + ConfigurationManager.AppSettings["SysPassword"] + "@(DESCRIPTION=(ENABLE=BROKEN)(ADDRESS_LIST=(ADDRESS=(COMMUNITY=tcp.world)(PROTOCOL=TCP)(Host=" + strNewServer + ")(Port=1526)))(CONNECT_DATA=(SID=DUPLEX))) @C:\\Temp\\Input\\KR_BACK\\KR_Reload" + Step.ToString() + ".sql >C:\\Temp\\KR_BACK" + Step.ToString() + ".log\"";
+            bool finished = false;
             if (DateTime.Now.Month >= 10)
             {
-                str4 = DateTime.Now.Month.ToString();
+                strMonth = DateTime.Now.Month.ToString();
             }
             else
             {
-                str4 = "0" + DateTime.Now.Month.ToString();
+                strMonth = "0" + DateTime.Now.Month.ToString();
             }
             if (DateTime.Now.Day >= 10)
             {
-                str7 = DateTime.Now.Day.ToString();
+                strDay = DateTime.Now.Day.ToString();
             }
             else
             {
-                str7 = "0" + DateTime.Now.Day.ToString();
+                strDay = "0" + DateTime.Now.Day.ToString();
             }
-            string str8 = str3 + str4 + str7;
-            string path = string.Concat(new object[] { "\\\\", str, @"\c$\Program Files\Duplex\Database\asm2logs\KR_Reload", Step, "_", str8, "_", str2, str6 });
+            string strDate = strYear + strMonth + strDay;
+            string path = "\\\\" + strNewServer + @"\c$\Program Files\Duplex\Database\asm2logs\KR_Reload" + Step + "_" + strDate + "_" + strOrtsCode + ".log";
             Process process = new Process();
             process.StartInfo.FileName = "xcmd.exe";
-            process.StartInfo.Arguments = " \\\\" + str + str5;
+            process.StartInfo.Arguments = " \\\\" + strNewServer + strReload;
             process.Start();
             process.WaitForExit();
             if (File.Exists(path))
@@ -213,18 +210,17 @@ namespace DBSwitch_2
                 string contents = File.ReadAllText(path);
                 if (contents.Contains("**** KR_Reload" + Step.ToString() + " finished successfully ****"))
                 {
-                    flag = true;
-                    Console.WriteLine(flag.ToString());
+                    finished = true;
+                    Console.WriteLine(finished.ToString());
                 }
                 else
                 {
-                    flag = false;
+                    finished = false;
                 }
             }
-            if (process.HasExited && flag)
+            if (process.HasExited && finished)
             {
-                flag2 = true;
-                return flag2;
+                return true;
             }
             for (int i = 0; i <= 3; i++)
             {
@@ -233,8 +229,7 @@ namespace DBSwitch_2
                 Program.Waiting();
                 if (File.Exists(path) && File.ReadAllText(path).Contains("**** KR_Reload" + Step.ToString() + " finished successfully ****"))
                 {
-                    flag2 = true;
-                    return flag2;
+                    return true;
                 }
                 if (i == 3)
                 {
@@ -243,20 +238,20 @@ namespace DBSwitch_2
                     MailMessage message = new MailMessage(from, to) {
                         Subject = "KR Back " + Step.ToString() + " ist fehlgeschlagen"
                     };
-                    new SmtpClient("smtp.mail.example", 0x19).Send(message);
+                    new SmtpClient("smtp.mail.example", 25).Send(message);
                 }
             }
-            return flag2;
+            return false;
         }
 
         public void KRStepping()
         {
-            bool flag = true;
+            bool finished = true;
             int step = 1;
-            while ((step <= 5) && flag)
+            while ((step <= 5) && finished)
             {
                 Console.WriteLine("Führe KR BACK " + step.ToString() + " aus...");
-                flag = this.KRBack(step);
+                finished = this.KRBack(step);
                 step++;
             }
         }
@@ -265,72 +260,72 @@ namespace DBSwitch_2
         {
             input input = new input();
             oraOperations operations = new oraOperations();
-            StreamWriter writer = new StreamWriter(Environment.CurrentDirectory.ToString() + @"\Input\Client.sql");
-            ArrayList list2 = new ArrayList();
+            StreamWriter writer = new StreamWriter(Environment.CurrentDirectory + @"\Input\Client.sql");
+            ArrayList arrRemLines = new ArrayList();
             this.arrPstIntern = operations.PSTInformations();
-            string str = input.NeuesSchema();
-            string[] strArray = File.ReadAllLines(Environment.CurrentDirectory.ToString() + @"\Input\Individualisierung\duplex_individualisierung_clientschema.sql");
-            foreach (string str2 in strArray)
+            string strNewServer = input.NeuesSchema();
+            string[] arrTemplate = File.ReadAllLines(Environment.CurrentDirectory + @"\Input\Individualisierung\duplex_individualisierung_clientschema.sql");
+            foreach (string strLine in arrTemplate)
             {
-                if (str2.Contains("REM *") || str2.Contains("REM VAR"))
+                if (strLine.Contains("REM *") || strLine.Contains("REM VAR"))
                 {
-                    list2.Add(str2);
+                    arrRemLines.Add(strLine);
                 }
             }
             writer.WriteLine("Define PST_NR=" + this.arrPstIntern[6].ToString());
             writer.WriteLine("Define WS_NR=" + this.arrPstIntern[8].ToString());
-            writer.WriteLine("Define WS_ID=" + str);
+            writer.WriteLine("Define WS_ID=" + strNewServer);
             writer.WriteLine("Define WS_KZNR=" + this.strKZNrzeil);
-            writer.WriteLine("Define Hostname_PstServer=" + str);
+            writer.WriteLine("Define Hostname_PstServer=" + strNewServer);
             writer.WriteLine("Define internal_pwd=" + this.strInternal);
             writer.WriteLine("Define Database=" + this.strClientDB);
             writer.WriteLine("Define delete_old_ws=" + this.strOldWsDel);
-            foreach (object obj2 in list2)
+            foreach (object line in arrRemLines)
             {
-                writer.WriteLine(obj2);
+                writer.WriteLine(line);
             }
             writer.WriteLine("Exit;");
             writer.Flush();
             writer.Close();
         }
 
-        public void SqlCriptsCopy()
+        public void SqlScriptsCopy()
         {
             input input = new input();
-            string str = input.NeuesSchema();
-            string str2 = Environment.CurrentDirectory + @"\Input";
-            string str3 = str2 + @" \\" + str + @"\c$\Temp\Input /MIR /LOG:" + Environment.CurrentDirectory + @"\Logs\InputCopyToServer.log";
-            Process.Start(@"Robocopy.exe", str3);
+            string strNewServer = input.NeuesSchema();
+            string strInput = Environment.CurrentDirectory + @"\Input";
+            string strArgs = strInput + @" \\" + strNewServer + @"\c$\Temp\Input /MIR /LOG:" + Environment.CurrentDirectory + @"\Logs\InputCopyToServer.log";
+            Process.Start(@"Robocopy.exe", strArgs);
             Program.Waiting();
         }
 
         public void SqlServerScriptErstellung()
         {
-            StreamWriter writer = new StreamWriter(Environment.CurrentDirectory.ToString() + @"\Input\Server.sql");
-            ArrayList list = new ArrayList();
-            ArrayList list2 = new ArrayList();
+            StreamWriter writer = new StreamWriter(Environment.CurrentDirectory + @"\Input\Server.sql");
+            ArrayList arrRemLines = new ArrayList();
+            ArrayList arrPstInfo = new ArrayList();
             oraOperations operations = new oraOperations();
-            list2 = operations.PSTInformations();
-            string[] strArray = File.ReadAllLines(Environment.CurrentDirectory.ToString() + @"\Input\Individualisierung\duplex_individualisierung_serverschema.sql");
-            foreach (string str in strArray)
+            arrPstInfo = operations.PSTInformations();
+            string[] arrTemplate = File.ReadAllLines(Environment.CurrentDirectory + @"\Input\Individualisierung\duplex_individualisierung_serverschema.sql");
+            foreach (string strLine in arrTemplate)
             {
-                if (str.Contains("REM *") || str.Contains("REM VAR"))
+                if (strLine.Contains("REM *") || strLine.Contains("REM VAR"))
                 {
-                    list.Add(str);
+                    arrRemLines.Add(strLine);
                 }
             }
-            writer.WriteLine("Define PST_NR=" + list2[6].ToString());
-            writer.WriteLine("Define PST_ONRP=" + list2[7].ToString());
-            writer.WriteLine("Define PST_LANG=" + list2[4].ToString());
-            writer.WriteLine("Define PST_LC=" + list2[5].ToString());
-            writer.WriteLine("Define ECO_SCHAPO=" + list2[3].ToString());
+            writer.WriteLine("Define PST_NR=" + arrPstInfo[6].ToString());
+            writer.WriteLine("Define PST_ONRP=" + arrPstInfo[7].ToString());
+            writer.WriteLine("Define PST_LANG=" + arrPstInfo[4].ToString());
+            writer.WriteLine("Define PST_LC=" + arrPstInfo[5].ToString());
+            writer.WriteLine("Define ECO_SCHAPO=" + arrPstInfo[3].ToString());
             writer.WriteLine("Define internal_pwd=" + this.strInternal);
             writer.WriteLine("Define Database=" + this.strServerDB);
-            writer.WriteLine("Define DSC=" + list2[2].ToString());
+            writer.WriteLine("Define DSC=" + arrPstInfo[2].ToString());
             writer.WriteLine("Define DSC_PWD=" + ConfigurationManager.AppSettings["DscPassword"]);
-            foreach (object obj2 in list)
+            foreach (object line in arrRemLines)
             {
-                writer.WriteLine(obj2.ToString());
+                writer.WriteLine(line.ToString());
             }
             writer.WriteLine("Exit;");
             writer.Flush();
@@ -341,43 +336,43 @@ namespace DBSwitch_2
         {
             input input = new input();
             oraOperations operations = new oraOperations();
-            string str = input.NeuesSchema();
-            string str2 = input.AltesSchema();
+            string strNewServer = input.NeuesSchema();
+            string strOldServer = input.AltesSchema();
             string currentDirectory = Environment.CurrentDirectory;
-            ArrayList list = new ArrayList();
-            list = operations.allClients();
-            RegistryKey key = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, str2).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\COMMON\\Server", true);
-            key.SetValue("Name", str, RegistryValueKind.String);
-            RegistryKey key2 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, str2).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\COMMON\\Server", true);
-            key2.SetValue("NetDrive", @"\\" + str + @"\Bilder$", RegistryValueKind.String);
-            RegistryKey key3 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, str2).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\IMAGE", true);
-            key3.SetValue("ServerPath", @"\\" + str + @"\Bilder$", RegistryValueKind.String);
-            RegistryKey key4 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, str2).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\FLOW\\SupervisorRPC", true);
-            key4.SetValue("HostName", str, RegistryValueKind.String);
-            for (int i = 0; i < list.Count; i++)
+            ArrayList arrClients = new ArrayList();
+            arrClients = operations.allClients();
+            RegistryKey keyServerName = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, strOldServer).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\COMMON\\Server", true);
+            keyServerName.SetValue("Name", strNewServer, RegistryValueKind.String);
+            RegistryKey keyNetDrive = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, strOldServer).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\COMMON\\Server", true);
+            keyNetDrive.SetValue("NetDrive", @"\\" + strNewServer + @"\Bilder$", RegistryValueKind.String);
+            RegistryKey keyImage = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, strOldServer).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\IMAGE", true);
+            keyImage.SetValue("ServerPath", @"\\" + strNewServer + @"\Bilder$", RegistryValueKind.String);
+            RegistryKey keySupervisor = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, strOldServer).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\FLOW\\SupervisorRPC", true);
+            keySupervisor.SetValue("HostName", strNewServer, RegistryValueKind.String);
+            for (int i = 0; i < arrClients.Count; i++)
             {
-                RegistryKey key5 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, list[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\COMMON\\Server", true);
-                key5.SetValue("Name", str, RegistryValueKind.String);
-                RegistryKey key6 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, list[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\COMMON\\Server", true);
-                key6.SetValue("NetDrive", @"\\" + str + @"\Bilder$", RegistryValueKind.String);
-                RegistryKey key7 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, list[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\IMAGE", true);
-                key7.SetValue("ServerPath", @"\\" + str + @"\Bilder$", RegistryValueKind.String);
-                RegistryKey key8 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, list[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\FLOW\\SupervisorRPC", true);
-                key8.SetValue("HostName", str, RegistryValueKind.String);
+                RegistryKey keyClientServerName = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, arrClients[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\COMMON\\Server", true);
+                keyClientServerName.SetValue("Name", strNewServer, RegistryValueKind.String);
+                RegistryKey keyClientNetDrive = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, arrClients[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\COMMON\\Server", true);
+                keyClientNetDrive.SetValue("NetDrive", @"\\" + strNewServer + @"\Bilder$", RegistryValueKind.String);
+                RegistryKey keyClientImage = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, arrClients[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\IMAGE", true);
+                keyClientImage.SetValue("ServerPath", @"\\" + strNewServer + @"\Bilder$", RegistryValueKind.String);
+                RegistryKey keyClientSupervisor = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, arrClients[i].ToString()).OpenSubKey("SOFTWARE\\POST\\DUPLEX\\DUPLEX_APPL\\zv\\FLOW\\SupervisorRPC", true);
+                keyClientSupervisor.SetValue("HostName", strNewServer, RegistryValueKind.String);
             }
-            for (int j = 0; j < list.Count; j++)
+            for (int j = 0; j < arrClients.Count; j++)
             {
-                string str5 = @"\\" + list[j].ToString() + @" ""C:\Progra~1\Duplex\Install\edittns /new"" >C:\Temp\" + list[j].ToString() + @"_TNSEdit.log";
-                Process.Start("xcmd.exe", str5);
+                string strTnsEdit = @"\\" + arrClients[j].ToString() + @" ""C:\Progra~1\Duplex\Install\edittns /new"" >C:\Temp\" + arrClients[j].ToString() + @"_TNSEdit.log";
+                Process.Start("xcmd.exe", strTnsEdit);
             }
-            string str6 = @"\\" + str2 + @" ""C:\Progra~1\Duplex\Install\edittns /new"" >C:\Temp\" + str2 + @"_TNSEdit.log";
-            Process.Start("xcmd.exe", str6);
+            string strServerTnsEdit = @"\\" + strOldServer + @" ""C:\Progra~1\Duplex\Install\edittns /new"" >C:\Temp\" + strOldServer + @"_TNSEdit.log";
+            Process.Start("xcmd.exe", strServerTnsEdit);
             Program.Waiting();
-            for (int k = 0; k < list.Count; k++)
+            for (int k = 0; k < arrClients.Count; k++)
             {
                 Process process = new Process();
                 process.StartInfo.FileName = "Robocopy.exe";
-                process.StartInfo.Arguments = " \\\\" + list[k].ToString() + @"\C$\Temp " + currentDirectory + @"\LogsServer *.log /LOG:" + currentDirectory + @"\Logs\TNSCopy.log";
+                process.StartInfo.Arguments = " \\\\" + arrClients[k].ToString() + @"\C$\Temp " + currentDirectory + @"\LogsServer *.log /LOG:" + currentDirectory + @"\Logs\TNSCopy.log";
                 process.Start();
             }
         }

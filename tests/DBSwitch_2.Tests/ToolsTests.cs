@@ -31,7 +31,7 @@ namespace DBSwitch_2.Tests
         {
             using (var run = new RunFolder())
             {
-                new actions().SqlCriptsCopy();
+                new actions().SqlScriptsCopy();
                 run.AssertCalls(run.Dir + @"Input \dbsw-newc$TempInput /MIR");
             }
         }
