@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using System.Collections;
-using System.IO.Ports;
-using System.Data.OracleClient;
-using System.Data.OleDb;
 
 namespace DBSwitch_2
 {
