@@ -506,12 +506,9 @@ namespace DBSwitch_2
         public void oldSchemaDeaktivate()
         {
             //Filedatenabfrage
-            input inputOld = new input();
-            String strOldServerPath = inputOld.AltesSchema();
-
-            //Filedatenabfrage
-            input inputNew = new input();
-            String strNewServerPath = inputNew.NeuesSchema();
+            input inputFiles = new input();
+            String strOldServerPath = inputFiles.AltesSchema();
+            String strNewServerPath = inputFiles.NeuesSchema();
 
             //connection string 
             string orConOld = "DATA SOURCE=(DESCRIPTION=(ENABLE=BROKEN)" +
